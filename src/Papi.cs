@@ -423,8 +423,8 @@ namespace Nokia.CareSuite.ProductAdaptation
                 this.product = (IProduct)this.apiLoader.LoadFromPath(Path.Combine(papiPath, "ta_main.dll"));
                 
                 // Sets force retry on detect.
-                IProductDetection3 sourceProductDetection3 = (IProductDetection3)this.product.ProductInformation.ProductDetection;
-                sourceProductDetection3.SetRetryValues(EnumProductInformationType.EProductInformationType_ProductId, 3, 700);
+                IProductDetection3 productDetection = (IProductDetection3)this.product.ProductInformation.ProductDetection;
+                productDetection.SetRetryValues(EnumProductInformationType.EProductInformationType_ProductId, 3, 700);
                 
                 // Disable autodetection
                 IProductDetectionControl3 productDetectionControl = (IProductDetectionControl3)this.product.ProductInformation.ProductDetection;
@@ -480,11 +480,11 @@ namespace Nokia.CareSuite.ProductAdaptation
             try
             {
                 // Clears forced option.
-                IProductDetectionControl3 sourceProductDetection3 = (IProductDetectionControl3)this.product.ProductInformation.ProductDetection;
-                sourceProductDetection3.ClearForcedOption(EnumProductDetectionOption.EProdDetectOption_NONE);
+                IProductDetectionControl3 productDetectionControl = (IProductDetectionControl3)this.product.ProductInformation.ProductDetection;
+                productDetectionControl.ClearForcedOption(EnumProductDetectionOption.EProdDetectOption_NONE);
                     
                 // Detects product.
-                sourceProductDetection3.DetectProduct();
+                productDetectionControl.DetectProduct();
                 }
             catch (COMException e)
             {
